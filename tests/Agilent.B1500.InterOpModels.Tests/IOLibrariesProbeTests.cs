@@ -85,6 +85,43 @@ namespace Agilent.B1500.InterOpModels.Tests
         [Theory]
         [InlineData(typeof(NativeIOLibrariesProbe))]
         [InlineData(typeof(Wow64IOLibrariesProbe))]
+        public void QueryInterfaceVisaNamesGivesTheGpibInterfaces(Type probeType)
+        {
+            IIOLibrariesProbe probe = this.Install(probeType, Older);
+            Assert.Equal(new[] { "GPIB0" }, probe.QueryInterfaceVisaNames());
+        }
+
+        [Theory]
+        [InlineData(typeof(NativeIOLibrariesProbe))]
+        [InlineData(typeof(Wow64IOLibrariesProbe))]
+        public void QueryInterfaceSiclNameReadsTheLayoutOfTheVersion(Type probeType)
+        {
+            IIOLibrariesProbe probe = this.Install(probeType, Older);
+            Assert.Equal("hpib7", probe.QueryInterfaceSiclName("GPIB0"));
+            Assert.Equal("lan0", probe.QueryInterfaceSiclName("TCPIP0"));
+            Assert.Equal("lan", probe.QueryInterfaceSiclName("LAN"));
+            Assert.Equal(string.Empty, probe.QueryInterfaceSiclName("GPIB7"));
+
+            probe = this.Install(probeType, Version17);
+            Assert.Equal("gpib0", probe.QueryInterfaceSiclName("GPIB0"));
+        }
+
+        [Theory]
+        [InlineData(typeof(NativeIOLibrariesProbe))]
+        [InlineData(typeof(Wow64IOLibrariesProbe))]
+        public void QueryInterfaceSiclAddressReadsTheLayoutOfTheVersion(Type probeType)
+        {
+            IIOLibrariesProbe probe = this.Install(probeType, Older);
+            Assert.Equal("hpib7,17", probe.QueryInterfaceSiclAddress("GPIB0", "17", "INSTR"));
+            Assert.Equal(string.Empty, probe.QueryInterfaceSiclAddress("GPIB7", "17", "INSTR"));
+
+            probe = this.Install(probeType, Version17);
+            Assert.Equal("gpib0,17", probe.QueryInterfaceSiclAddress("GPIB0", "17", "INSTR"));
+        }
+
+        [Theory]
+        [InlineData(typeof(NativeIOLibrariesProbe))]
+        [InlineData(typeof(Wow64IOLibrariesProbe))]
         public void QueryDeviceSiclAddressGivesTheAddressOfTheAlias(Type probeType)
         {
             IIOLibrariesProbe probe = this.Install(probeType, Older);

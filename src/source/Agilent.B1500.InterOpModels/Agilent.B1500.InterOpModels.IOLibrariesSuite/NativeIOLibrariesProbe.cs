@@ -72,7 +72,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 
                 foreach (string subKeyName in rootKey.GetSubKeyNames())
                 {
-                    if (subKeyName.IndexOf(RegistryKeys.Interface) == 0)
+                    if (subKeyName.ToUpper().IndexOf(RegistryKeys.Interface) == 0)
                     {
                         RegistryKey subKey = rootKey.OpenSubKey(subKeyName);
                         if (subKey != null)
@@ -149,7 +149,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 
                     foreach (string subKeyName in visaInterfaceSubKey.GetSubKeyNames())
                     {
-                        if (subKeyName.LastIndexOf(RegistryKeys.VisaInterfaceClassQualifier) ==
+                        if (subKeyName.ToUpper().LastIndexOf(RegistryKeys.VisaInterfaceClassQualifier) ==
                                 subKeyName.Length - RegistryKeys.VisaInterfaceClassQualifier.Length)
                         {
                             string sic = visaInterfaceSubKey.OpenSubKey(subKeyName).GetValue(RegistryKeys.SiclAddress) as string;
@@ -277,7 +277,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 
                 foreach (string subKeyName in rootKey.GetSubKeyNames())
                 {
-                    if (subKeyName.IndexOf(RegistryKeys.Interface) == 0)
+                    if (subKeyName.ToUpper().IndexOf(RegistryKeys.Interface) == 0)
                     {
                         RegistryKey subKey = rootKey.OpenSubKey(subKeyName);
                         if (subKey != null)
