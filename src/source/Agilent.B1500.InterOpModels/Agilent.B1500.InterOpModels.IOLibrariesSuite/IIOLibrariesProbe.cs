@@ -24,7 +24,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
         //GPIB0
         //TCPIP0
         string QueryInterfaceSiclAddress(string visaName,
-        string interfacePamam, string sessionType);
+        string interfaceParam, string sessionType);
 
         //GPIB0[16][::INSTR]
         //TCPIP0[1.1.1.1][::INSTR]
