@@ -140,11 +140,11 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 
                 using (RegistryKey visaInterfaceSubKey = visaInterface.OpenSubKey(RegistryKeys.VisaInterfaceResource))
                 {
-                    string namv = visaInterface.GetValue(RegistryKeys.Name) as string;
+                    string siclName = visaInterface.GetValue(RegistryKeys.Name) as string;
 
                     if (visaInterfaceSubKey == null || visaName.Contains("USB") || visaName.Contains("TCPIP"))
                     {
-                        return namv;
+                        return siclName;
                     }
 
                     foreach (string subKeyName in visaInterfaceSubKey.GetSubKeyNames())
@@ -152,8 +152,8 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
                         if (subKeyName.ToUpper().LastIndexOf(RegistryKeys.VisaInterfaceClassQualifier) ==
                                 subKeyName.Length - RegistryKeys.VisaInterfaceClassQualifier.Length)
                         {
-                            string sic = visaInterfaceSubKey.OpenSubKey(subKeyName).GetValue(RegistryKeys.SiclAddress) as string;
-                            return string.IsNullOrEmpty(sic) ? namv : sic;
+                            string siclAddress = visaInterfaceSubKey.OpenSubKey(subKeyName).GetValue(RegistryKeys.SiclAddress) as string;
+                            return string.IsNullOrEmpty(siclAddress) ? siclName : siclAddress;
                         }
                     }
                 }
