@@ -203,8 +203,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
                     {
                         if (s.ToUpper().Equals(sub))
                         {
-                            Object obj = visaInterface.OpenSubKey(s).GetValue(RegistryKeys.SiclAddress);
-                            return obj as string;
+                            return visaInterface.OpenSubKey(s).GetValue(RegistryKeys.SiclAddress) as string;
                         }
                     }
 
