@@ -45,7 +45,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
                         _io488.IO.Timeout = _timeout;
                         _io488.IO.TerminationCharacterEnabled = true;
 
-                        if (bAddGpib())
+                        if (IsGpibAddress())
                         {
                             _io488.IO.ReadSTB();
                         }
@@ -124,10 +124,10 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
         /// <summary>
         /// Checks if address corresponds to a GPIB session.
         /// </summary>
-        private bool bAddGpib()
+        private bool IsGpibAddress()
         {
-            string[] a_splitAdd = _address.Split(new char[] { ':' });
-            if (a_splitAdd[0].Length != 0 && a_splitAdd[0].ToUpper().Contains("GPIB"))
+            string[] addressParts = _address.Split(new char[] { ':' });
+            if (addressParts[0].Length != 0 && addressParts[0].ToUpper().Contains("GPIB"))
             {
                 return true;
             }
