@@ -37,7 +37,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
                             throw new Exception("Address has not been set.");
                         }
                         ResourceManager rm = new ResourceManagerClass();
-                        _msg = (IMessage)rm.Open(_address, AccessMode.NO_LOCK, 2000, "");
+                        _msg = (IMessage)rm.Open(_address, AccessMode.NO_LOCK, _timeout, "");
 
                         _io488 = new FormattedIO488Class();
                         _io488.IO = _msg;
@@ -73,7 +73,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
                             throw new Exception("Address has not been set.");
                         }
                         ResourceManager rm = new ResourceManagerClass();
-                        _msg = (IMessage)rm.Open(_address, AccessMode.NO_LOCK, 2000, "");
+                        _msg = (IMessage)rm.Open(_address, AccessMode.NO_LOCK, _timeout, "");
 
                         _io488 = new FormattedIO488Class();
                         _io488.IO = _msg;
