@@ -6,7 +6,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 {
     public class VisaResource
     {
-        ResourceManager _rm = new ResourceManagerClass();
+        ResourceManager _rm;
 
         /// <summary>
         /// Default constructor.
