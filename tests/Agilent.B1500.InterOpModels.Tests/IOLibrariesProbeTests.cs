@@ -7,7 +7,7 @@ using Xunit;
 namespace Agilent.B1500.InterOpModels.Tests
 {
     /// <summary>
-    /// Jobs 1 to 7: the probes, on IO Libraries configurations that the tests write.
+    /// The probes, on IO Libraries configurations that the tests write.
     /// </summary>
     public class IOLibrariesProbeTests : IClassFixture<RegistryFixture>
     {

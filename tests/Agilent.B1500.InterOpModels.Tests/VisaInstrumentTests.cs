@@ -6,7 +6,7 @@ using Xunit;
 namespace Agilent.B1500.InterOpModels.Tests
 {
     /// <summary>
-    /// Jobs 8 and 9: the instruments, listed for the VISA stand-in in the file that VISA_RESOURCES names.
+    /// The instruments, listed for the VISA stand-in in the file that VISA_RESOURCES names.
     /// </summary>
     public sealed class VisaInstrumentTests : IDisposable
     {
