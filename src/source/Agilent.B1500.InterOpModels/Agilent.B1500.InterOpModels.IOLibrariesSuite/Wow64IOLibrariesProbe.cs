@@ -63,7 +63,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
         protected override List<string> RetrieveInterfaceVisaNames()
         {
             List<string> list = new List<string>();
-            using (ReadOnlyRegistryKey rootKey = Wow64.ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesCurrentVersion))
+            using (ReadOnlyRegistryKey rootKey = ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesCurrentVersion))
             {
                 if (rootKey == null)
                 {
@@ -246,7 +246,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 
         protected override string RetrieveDeviceSiclAddress(string alias)
         {
-            using (ReadOnlyRegistryKey rootKey = Wow64.ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesCurrentVersion))
+            using (ReadOnlyRegistryKey rootKey = ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesCurrentVersion))
             {
                 if (rootKey == null)
                 {
@@ -266,7 +266,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
 
         private static ReadOnlyRegistryKey RetrieveVisaInterface(string name)
         {
-            using (ReadOnlyRegistryKey rootKey = Wow64.ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesCurrentVersion))
+            using (ReadOnlyRegistryKey rootKey = ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesCurrentVersion))
             {
                 if (rootKey == null)
                 {
@@ -300,7 +300,7 @@ namespace Agilent.B1500.InterOpModels.IOLibrariesSuite
         private bool IsVersion17()
         {
             bool rlt = false;
-            ReadOnlyRegistryKey key = Wow64.ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesSuite);
+            ReadOnlyRegistryKey key = ReadOnlyRegistry.LocalMachine.OpenSubKey(RegistryKeys.IOLibrariesSuite);
             if (key != null)
             {
                 ReadOnlyRegistryKey subKey = key.OpenSubKey(RegistryKeys.CurrentVersion);
